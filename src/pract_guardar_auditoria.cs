@@ -95,8 +95,8 @@ namespace GeneXus.Programs {
       }
 
       /// <summary>
-      /// Entry point on the worker thread. The exception is logged before it is rethrown, because
-      /// no caller is waiting to catch it.
+      /// Entry point on the worker thread. The exception is logged and not rethrown, because no
+      /// caller is waiting to catch it and a rethrow there would end the process.
       /// </summary>
       private void executePrivateCatch( object stateInfo )
       {
@@ -107,7 +107,6 @@ namespace GeneXus.Programs {
          catch ( Exception e )
          {
             GXUtil.SaveToEventLog("Design", e);
-            throw e;
          }
       }
 

@@ -98,4 +98,17 @@ public class ProcedureTests : IDisposable
       new pract_guardar_auditoria(context).execute("U1", "Eva", "pgm", "desc", "texto");
       Assert.Equal(new[] { "U1|Eva|pgm|desc|texto" }, Rows("SELECT * FROM AACT"));
    }
+
+   [Fact]
+   public void AFailedSubmittedAuditIsLoggedAndTheProcessGoesOn()
+   {
+      Rows("DROP TABLE AACT");
+      var log = new StringWriter();
+      Console.SetError(log);
+      var audit = new pract_guardar_auditoria(context);
+      audit.executeSubmit("U1", "Eva", "pgm", "desc", "texto");
+      audit.exitApplication();
+      Thread.Sleep(500);
+      Assert.Contains("no such table: AACT", log.ToString());
+   }
 }
