@@ -108,7 +108,6 @@ public class ProcedureTests : IDisposable
       var audit = new pract_guardar_auditoria(context);
       audit.executeSubmit("U1", "Eva", "pgm", "desc", "texto");
       audit.exitApplication();
-      Thread.Sleep(500);
       Assert.Contains("no such table: AACT", log.ToString());
    }
 }
