@@ -186,9 +186,6 @@ namespace GeneXus.Programs {
          /* GeneXus formulas */
          AV20Pgmdesc = "prc_act_eliminacion_tarea Copy1";
          AV19Pgmname = "prc_act_eliminacion_proyecto";
-         /* GeneXus formulas. */
-         AV20Pgmdesc = "prc_act_eliminacion_tarea Copy1";
-         AV19Pgmname = "prc_act_eliminacion_proyecto";
          context.Gx_err = 0;
       }
 
