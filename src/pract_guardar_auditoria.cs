@@ -113,7 +113,7 @@ namespace GeneXus.Programs {
       void executePrivate( )
       {
          // The argument order must match the execute signature of the loaded program.
-         args = new Object[] {(string)AV2AActUsu,(string)AV3AActUsuNom,(string)AV4AActPgmNom,(string)AV5AActPgmDes,(string)AV6AActDes} ;
+         args = new Object[] {AV2AActUsu,AV3AActUsuNom,AV4AActPgmNom,AV5AActPgmDes,AV6AActDes} ;
          // The target is resolved by class name at run time, so a missing or renamed program only
          // fails here, at run time. The current context is passed to its constructor.
          ClassLoader.Execute("apract_guardar_auditoria","GeneXus.Programs","apract_guardar_auditoria", new Object[] {context }, "execute", args);
