@@ -159,7 +159,6 @@ namespace GeneXus.Programs {
 
       public override void initialize( )
       {
-         scmdbuf = "";
          P00362_A16ProyId = new string[] {""} ;
          P00362_A21ProyEstReg = new string[] {""} ;
          P00362_n21ProyEstReg = new bool[] {false} ;
@@ -190,7 +189,6 @@ namespace GeneXus.Programs {
       }
 
       private short AV8enc ;
-      private string scmdbuf ;
       private string AV19Pgmname ;
       private string AV20Pgmdesc ;
       private bool n21ProyEstReg ;
