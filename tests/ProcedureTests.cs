@@ -104,10 +104,18 @@ public class ProcedureTests : IDisposable
    {
       Rows("DROP TABLE AACT");
       var log = new StringWriter();
+      var error = Console.Error;
       Console.SetError(log);
-      var audit = new pract_guardar_auditoria(context);
-      audit.executeSubmit("U1", "Eva", "pgm", "desc", "texto");
-      audit.exitApplication();
+      try
+      {
+         var audit = new pract_guardar_auditoria(context);
+         audit.executeSubmit("U1", "Eva", "pgm", "desc", "texto");
+         audit.exitApplication();
+      }
+      finally
+      {
+         Console.SetError(error);
+      }
       Assert.Contains("no such table: AACT", log.ToString());
    }
 }
